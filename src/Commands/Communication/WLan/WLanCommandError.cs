@@ -1,0 +1,9 @@
+namespace NORRILIA.Commands.Communication.WLan
+{
+    /// <summary>
+    /// Error type for wireless commands.
+    /// </summary>
+    public class WLanCommandError : AbstractCommunicationError
+    {
+    }
+}

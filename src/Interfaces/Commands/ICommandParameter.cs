@@ -1,0 +1,10 @@
+namespace NORRILIA.Interfaces.Commands
+{
+    /// <summary>
+    /// GetParameter returns the text form of the parameter.
+    /// </summary>
+    public interface ICommandParameter
+    {
+        string GetParameter();
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace NORRILIA.Tools
+{
+    /// <summary>
+    /// Logs in the background to a file in the working directory; each call runs as a separate
+    /// task.
+    /// </summary>
+    class DebugTools
+    {
+        private static readonly Lazy<DebugTools> Lazy = new Lazy<DebugTools>();
+        private readonly StreamWriter _sw;
+
+        // ReSharper disable once ConvertTypeCheckPatternToNullCheck
+        private static DebugTools Instance
+        {
+            get { return Lazy.Value; }
+        }
+
+        public static void WriteLine(object line)
+        {
+            // Concurrent tasks run in no set order, so lines may be written out of order or
+            // collide on opening the file.
+            Task.Factory.StartNew(() =>
+            {
+                Instance.PrivateWriteLn(line);
+            });
+            
+        }
+        public static void Write(object line)
+        {
+            Task.Factory.StartNew(() =>
+            {
+                Instance.PrivateWrite(line);
+            });
+
+        }
+
+        private void PrivateWriteLn(object line)
+        {
+            // The file is reopened for every line so that each entry is flushed and closed on its
+            // own.
+            using (StreamWriter fs = new StreamWriter(new FileStream("MP007SpyData.txt", FileMode.Append)))
+            {
+                fs.WriteLine("[" + DateTime.Now.ToLongTimeString() + "]" + line);
+                fs.Flush();
+            }
+                
+            
+
+        }
+        private void PrivateWrite(object line)
+        {
+            using (StreamWriter fs = new StreamWriter(new FileStream("MP007SpyData.txt", FileMode.Append)))
+            {
+                fs.Write(line);
+                fs.Flush();
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace NORRILIA.Tools
+{
+	/// <summary>
+	/// Static holder for enum helpers; it has no members.
+	/// </summary>
+	public static class EnumTools
+	{
+	}
+}
