@@ -5,13 +5,13 @@ using NativeWifi;
 
 namespace NORRILIA.Tools
 {
-    internal sealed class WLanTools
+    internal static class WLanTools
     {
         /// <summary>
         /// Produces lowercase hex with at least two digits per character; code points above 0xFF
         /// produce more digits, for example 'A' gives "41".
         /// </summary>
-        public static string ConvertStringToHex(string asciiString)
+        public static string ConvertStringToHex(this string asciiString)
         {
             string hex = "";
             foreach (char c in asciiString)

@@ -13,7 +13,7 @@ namespace NORRILIA.Commands.Remote
         private string _parameter;
         private string _data;
 
-        public FWUPOrder(string parameter, string data)
+        public FWUPOrder(string parameter, string data = null)
         {
             _parameter = parameter;
             _data = data;

@@ -138,6 +138,11 @@ namespace NORRILIA.Layers.Communication
             return null;
         }
 
+        public virtual ICommunicationResult Scan()
+        {
+            return null;
+        }
+
         /// <summary>
         /// The base discards the behaviour; use the Behaviors property or override this method.
         /// </summary>

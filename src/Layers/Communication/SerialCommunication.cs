@@ -2,6 +2,7 @@ using System;
 using NORRILIA.Commands.Communication;
 using NORRILIA.Enums;
 using NORRILIA.Enums.Communication;
+using NORRILIA.Factories;
 using NORRILIA.Factories.Commands.Serial;
 using NORRILIA.Interfaces.Communication;
 
@@ -63,6 +64,16 @@ namespace NORRILIA.Layers.Communication
             State = ECommunicationState.Disconnected;
             
             return result;
+        }
+
+        public override ICommunicationResult AsyncSendCommand(string command, Action<ICommunicationResult> callbackAction)
+        {
+            return CommunicationCommandFactory.AsyncSendCommand(command, Type, callbackAction);
+        }
+
+        public override ICommunicationResult AsyncUpload(string file, int target, Action<ICommunicationResult> callbackAction)
+        {
+            return CommunicationCommandFactory.AsyncUploadBytes(file, target, Type, callbackAction);
         }
 
         public override ICommunicationResult OpenDownload()

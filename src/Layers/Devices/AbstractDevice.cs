@@ -82,7 +82,6 @@ namespace NORRILIA.Layers.Devices
         protected const string ERROR_MESSAGE = "An error has occurred during the firmware update.";
 
         protected const string ERROR_TIMEOUT_MESSAGE = "A timeout has occurred during the firmware update.";
-        private int _defaultTimeout = 1000;
         #endregion
 
         #region Public Properties
@@ -109,7 +108,7 @@ namespace NORRILIA.Layers.Devices
         /// <param name="timeout">The timeout.</param>
         public void SetTimeout(int timeout)
         {
-            _defaultTimeout = timeout;
+            ComTimeout = timeout;
         }
 
         /// <summary>

@@ -16,10 +16,10 @@ namespace NORRILIA.Enums.Hardware.Flash
         static readonly Dictionary<Mp007FlashTargets, int> Mapper =
             new Dictionary<Mp007FlashTargets, int>
                 {
-                    { Mp007FlashTargets.TEXT, 0 },
-                    { Mp007FlashTargets.EMP_USB, 4 * 1024 * 1024 },
-                    { Mp007FlashTargets.EMP_DATA, 512 * 1024 },
-                    { Mp007FlashTargets.EMP_FLASH, 12 * 1024 * 1024  }                 
+                    { Mp007FlashTargets.GoldBoot, 0 },
+                    { Mp007FlashTargets.Mp007, 4 * 1024 * 1024 },
+                    { Mp007FlashTargets.Rfu1, 512 * 1024 },
+                    { Mp007FlashTargets.Rfu2, 12 * 1024 * 1024  }                 
                 };
     }
 }

@@ -70,14 +70,16 @@ namespace NORRILIA.Factories.Commands.Usb
         }
 
         /// <summary>
-        /// Reads and writes go through the static _communicator, so this throws until Open has
-        /// stored one. Both directions get the same value.
+        /// The wait of every order, whatever the link. Once Open has stored the USB communicator,
+        /// setting it also gives both its directions the same value.
         /// </summary>
         public static int ComTimeout
         {
-            get { return _communicator.ReadTimeout; }
+            get { return _comTimeout; }
             set
             {
+                _comTimeout = value;
+                if (_communicator == null) return;
                 _communicator.ReadTimeout = value;
                 _communicator.WriteTimeout = value;
             }
@@ -152,6 +154,7 @@ namespace NORRILIA.Factories.Commands.Usb
 
         #region Private Data Members
         private static ISynchCommunicator _communicator;
+        private static int _comTimeout = 1000;
         private BackgroundWorker _worker;
         private EmpDevice _interfaceOwner = EmpDevice.Mp007;
         private const string ProgressFormat = "upload progress {0:0.##}%";
@@ -220,9 +223,11 @@ namespace NORRILIA.Factories.Commands.Usb
 
                 res.State = ECommunicationResult.Success;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 res.State = ECommunicationResult.Fail;
+                res.HasError = true;
+                res.Error = new UsbCommandError { Exception = ex };
                 _isConnected = false;
             }
 
@@ -384,8 +389,8 @@ namespace NORRILIA.Factories.Commands.Usb
                     return res;
                 }
 
-                // Uploads use a 10 s timeout. Afterwards the timeout is reset to 4 s whatever the
-                // outcome, which also overwrites any value set through ComTimeout.
+                // Uploads use a 10 s timeout. Afterwards the communicator's timeouts are reset to
+                // 4 s whatever the outcome, which also overwrites the value ComTimeout gave them.
                 _communicator.ReadTimeout = 10000;
                 _communicator.WriteTimeout = 10000;
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using NORRILIA.Enums;
 using NORRILIA.Interfaces.Commands;
 using NORRILIA.Interfaces.Communication;
@@ -13,6 +14,11 @@ namespace NORRILIA.Layers.Hardware.Cpu
         public IEnumerable<ICommand> Commands { get; set; }
 
         public IEnumerable<ICommunicationBehavior> Behaviors { get; set; }
+
+        public void AddBehavior(ICommunicationBehavior behavior)
+        {
+            Behaviors = (Behaviors ?? Enumerable.Empty<ICommunicationBehavior>()).Concat(new[] { behavior }).ToList();
+        }
 
         /// <summary>
         /// The setter is private and is never called in this class, so InterfaceType stays UcCommon

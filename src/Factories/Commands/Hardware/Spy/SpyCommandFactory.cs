@@ -1,6 +1,5 @@
 using System;
 using NORRILIA.Enums;
-using NORRILIA.Interfaces.Business.Job;
 using NORRILIA.Interfaces.Commands;
 using NORRILIA.Interfaces.Hardware;
 
