@@ -35,6 +35,8 @@ namespace Mp007Device
         /// <summary>How many progress answers each FWUP erase, write and verify stage gives.</summary>
         public int ProgressSteps = 2;
 
+        /// <summary>The orders received, each as its first two words.</summary>
+        public readonly List<string> Received = new List<string>();
         /// <summary>The last STWC date.</summary>
         public string Clock { get; private set; }
         /// <summary>The target and file of the last FLSH upload whose checksum matched.</summary>
@@ -43,6 +45,28 @@ namespace Mp007Device
         /// <summary>The image of the last FWUP sequence that reached 0006.</summary>
         public byte[] Updated { get; private set; }
         public bool Spying { get; private set; }
+
+        /// <summary>How many of the links the library opened are still open.</summary>
+        public int OpenLinks
+        {
+            get
+            {
+                lock (_sync)
+                    return _connections.Count(IsOpen);
+            }
+        }
+
+        private static bool IsOpen(Socket socket)
+        {
+            try
+            {
+                return !(socket.Poll(0, SelectMode.SelectRead) && socket.Available == 0);
+            }
+            catch (ObjectDisposedException)
+            {
+                return false;
+            }
+        }
 
         private readonly object _sync = new object();
         private readonly List<TcpListener> _listeners = new List<TcpListener>();
@@ -178,7 +202,11 @@ namespace Mp007Device
                         if (order.Length == 0) continue;
                         var words = order.Split(' ');
                         string reply;
-                        lock (_sync) reply = Answer(words);
+                        lock (_sync)
+                        {
+                            Received.Add(string.Join(" ", words.Take(2)));
+                            reply = Answer(words);
+                        }
                         if (reply == null) continue;
                         Write(output, reply);
                         if (words[0] == "FLSH") ReceiveUpload(input, output, tcp);
