@@ -78,6 +78,7 @@ namespace NORRILIA.Layers.Communication
             // A new communicator replaces any earlier one without closing it; Disconnect closes
             // only the latest.
             _communicator = SynchCommunicatorTools.CreateSynchCommunicator(this, false);
+            UsbCommandFactory.SetInterfaceOwner(InterfaceOwner);
 
             var command = UsbCommandFactory.Open(_communicator, eventArgs.Setting);
             var result = command.Execute();
