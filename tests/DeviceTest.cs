@@ -19,7 +19,7 @@ namespace NORRILIA.Tests
     {
         protected readonly Mp007Device.Mp007Device Unit = new Mp007Device.Mp007Device();
 
-        public virtual void Dispose()
+        public void Dispose()
         {
             Unit.Dispose();
         }

@@ -1,10 +1,8 @@
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
-using NORRILIA.Commands.Communication;
 using NORRILIA.Commands.Communication.Tcp;
 using NORRILIA.Commands.Remote;
-using NORRILIA.Commands.Remote.Results;
 using NORRILIA.Enums;
 using NORRILIA.Enums.RemoteOrders;
 using NORRILIA.Interfaces.Communication;

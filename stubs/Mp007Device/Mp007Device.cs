@@ -129,7 +129,7 @@ namespace Mp007Device
             lock (_sync)
             {
                 foreach (var listener in _listeners) listener.Stop();
-                foreach (var socket in _connections.Concat(_spySockets)) socket.Close();
+                foreach (var socket in _connections) socket.Close();
                 _connections.Clear();
                 _spySockets.Clear();
             }
