@@ -90,6 +90,12 @@ namespace NORRILIA.Tests
 
             Assert.True(device.SendCommand("GSTA").HasError);
             device.Disconnect();
+
+            // Markup in the SSID or the key stays text in the stored profile.
+            result = device.WifiConnect("R&D <lab>", "a&b<c>\"d'", "127.0.0.1");
+            Assert.False(result.HasError, Describe(result));
+            Assert.Equal("R&D <lab>", device.ActiveCommunication.InterfaceName);
+            device.Disconnect();
         }
 
         [Fact]

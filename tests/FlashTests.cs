@@ -2,11 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using MPModel.Messages;
+using NORRILIA.Commands.Communication.Messages;
 using NORRILIA.Commands.Remote;
 using NORRILIA.Enums;
 using NORRILIA.Enums.Hardware.Flash;
 using NORRILIA.Interfaces.Communication;
+using NORRILIA.Layers.Communication;
 using NORRILIA.Layers.Devices;
 using NORRILIA.Tools;
 using Xunit;
@@ -22,10 +26,12 @@ namespace NORRILIA.Tests
         {
             var device = ConnectTcp();
             var progress = new List<FirmwareProgressMessage>();
+            var firmware = TempFile(Firmware);
 
             ICommunicationResult result;
+            using (File.OpenRead(firmware))
             using (MpEventAggregator.Subscribe<FirmwareProgressMessage>(progress.Add))
-                result = device.Flash(TempFile(Firmware), Mp007FlashTargets.Mp007);
+                result = device.Flash(firmware, Mp007FlashTargets.Mp007);
 
             Assert.False(result.HasError, Describe(result));
             Assert.Equal(Firmware, Unit.Updated);
@@ -35,6 +41,12 @@ namespace NORRILIA.Tests
             Assert.Equal("Verifying FPGA integration.", progress.Last().ResultArgs[0]);
             Assert.Equal(1000, device.ComTimeout);
             Assert.False(device.IsFlashing);
+
+            // A file that another program holds for itself fails the flash, which can be retried.
+            using (new FileStream(firmware, FileMode.Open, FileAccess.Read, FileShare.None))
+                Assert.Throws<IOException>(() => device.Flash(firmware, Mp007FlashTargets.Mp007));
+            Assert.False(device.IsFlashing);
+            Assert.Equal(1000, device.ComTimeout);
             device.Disconnect();
         }
 
@@ -76,8 +88,11 @@ namespace NORRILIA.Tests
         {
             Unit.FpgaVersion = "1.1.9";
             var device = ConnectTcp();
+            var firmware = TempFile(Firmware);
 
-            var result = device.Flash(TempFile(Firmware), Mp007FlashTargets.Rfu1, 10000);
+            ICommunicationResult result;
+            using (File.OpenRead(firmware))
+                result = device.Flash(firmware, Mp007FlashTargets.Rfu1, 10000);
 
             Assert.False(result.HasError, Describe(result));
             Assert.Equal("FLASH 70000 BYTES WRITTEN AT 00080000", result.GetResult());
@@ -96,14 +111,60 @@ namespace NORRILIA.Tests
             var device = new Mp007();
             device.InitializeInterfaces();
             Assert.False(device.UsbConnect("MP007-00042").HasError);
+            var firmware = TempFile(Firmware);
 
-            var result = device.Flash(TempFile(Firmware), Mp007FlashTargets.GoldBoot, 10000);
+            ICommunicationResult result;
+            using (File.OpenRead(firmware))
+                result = device.Flash(firmware, Mp007FlashTargets.GoldBoot, 10000);
 
             Assert.False(result.HasError, Describe(result));
             Assert.Equal("FLASH 70000 BYTES WRITTEN AT 00000000", result.GetResult());
             Assert.Equal(0, Unit.FlashedTarget);
             Assert.Equal(Firmware, Unit.Flashed);
             device.Disconnect();
+        }
+
+        [Fact]
+        public void OlderFlash_FailsWhenTheLinkGoesBeforeTheLastLine()
+        {
+            Unit.FpgaVersion = "Gold1.0";
+            Unit.FlashTime = 2000;
+            var firmware = TempFile(Firmware);
+            var device = ConnectTcp();
+
+            var closedHere = FlashDroppingTheLink(device, firmware, () => Task.Run(() =>
+            {
+                Thread.Sleep(200);
+                device.Disconnect();
+            }));
+            Assert.False(device.Connect(new TcpConnectionEventArgs { ConnectionType = ECommunicationType.Tcp, IpAddress = "127.0.0.1" }).HasError);
+            var closedByTheUnit = FlashDroppingTheLink(device, firmware, Unit.Dispose);
+
+            ICommunicationResult closedByTheUsbUnit;
+            using (var unit = new Mp007Device.Mp007Device { FpgaVersion = "Gold1.0", FlashTime = 2000 })
+            {
+                unit.Start();
+                var usbDevice = new Mp007();
+                usbDevice.InitializeInterfaces();
+                Assert.False(usbDevice.UsbConnect("MP007-00042").HasError);
+                closedByTheUsbUnit = FlashDroppingTheLink(usbDevice, firmware, unit.Dispose);
+            }
+
+            Assert.All(new[] { closedHere, closedByTheUnit, closedByTheUsbUnit }, result => Assert.True(result != null && result.HasError));
+            Assert.IsType<IOException>(closedByTheUnit.Error.Exception);
+        }
+
+        /// <summary>
+        /// Flashes on a task and runs drop once the upload frame is sent; null when the flash still
+        /// waits 5 s later.
+        /// </summary>
+        private static ICommunicationResult FlashDroppingTheLink(Mp007 device, string firmware, Action drop)
+        {
+            using (MpEventAggregator.Subscribe<CommandQuestion>(question => { if (question.Message == "All bytes successfully uploaded") drop(); }))
+            {
+                var flash = Task.Run(() => device.Flash(firmware, Mp007FlashTargets.GoldBoot));
+                return flash.Wait(5000) ? flash.Result : null;
+            }
         }
     }
 }

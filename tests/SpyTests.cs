@@ -5,6 +5,7 @@ using System.Threading;
 using MPModel.Tools.Ini;
 using NORRILIA.DataObjects;
 using NORRILIA.Enums;
+using NORRILIA.Layers.Communication;
 using NORRILIA.Tools;
 using Xunit;
 
@@ -73,6 +74,15 @@ namespace NORRILIA.Tests
             }
 
             WaitFor(() => Unit.OpenLinks == 1);
+
+            // Disconnecting with the download open closes it, and it opens again after a reconnect.
+            device.OpenDownload(ECommunicationType.Tcp);
+            WaitFor(() => Unit.OpenLinks == 2);
+            device.Disconnect();
+            WaitFor(() => Unit.OpenLinks == 0);
+            Assert.False(device.Connect(new TcpConnectionEventArgs { ConnectionType = ECommunicationType.Tcp, DownloadMode = EDownloadMode.MonoTunnel, IpAddress = "127.0.0.1" }).HasError);
+            device.OpenDownload(ECommunicationType.Tcp);
+            WaitFor(() => Unit.OpenLinks == 2);
             device.Disconnect();
         }
     }

@@ -15,7 +15,7 @@ namespace NORRILIA.Tools
             byte[] result = new byte[4096];
 
             uint checksum = 0;
-            using (FileStream fs = File.Open(file, FileMode.Open))
+            using (FileStream fs = File.OpenRead(file))
             {
                 int size = 0;
                 // The first pass adds nothing because size is 0; each later pass adds the bytes

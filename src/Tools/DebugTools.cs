@@ -13,6 +13,7 @@ namespace NORRILIA.Tools
     {
         private static readonly Lazy<DebugTools> Lazy = new Lazy<DebugTools>();
         private readonly StreamWriter _sw;
+        private static readonly object _lock = new object();
 
         // ReSharper disable once ConvertTypeCheckPatternToNullCheck
         private static DebugTools Instance
@@ -22,8 +23,8 @@ namespace NORRILIA.Tools
 
         public static void WriteLine(object line)
         {
-            // Concurrent tasks run in no set order, so lines may be written out of order or
-            // collide on opening the file.
+            // Concurrent tasks run in no set order, so lines may be written out of order; the lock
+            // keeps them from colliding on opening the file.
             Task.Factory.StartNew(() =>
             {
                 Instance.PrivateWriteLn(line);
@@ -43,6 +44,7 @@ namespace NORRILIA.Tools
         {
             // The file is reopened for every line so that each entry is flushed and closed on its
             // own.
+            lock (_lock)
             using (StreamWriter fs = new StreamWriter(new FileStream("MP007SpyData.txt", FileMode.Append)))
             {
                 fs.WriteLine("[" + DateTime.Now.ToLongTimeString() + "]" + line);
@@ -54,6 +56,7 @@ namespace NORRILIA.Tools
         }
         private void PrivateWrite(object line)
         {
+            lock (_lock)
             using (StreamWriter fs = new StreamWriter(new FileStream("MP007SpyData.txt", FileMode.Append)))
             {
                 fs.Write(line);

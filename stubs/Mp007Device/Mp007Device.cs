@@ -34,6 +34,8 @@ namespace Mp007Device
         public string SpyFile;
         /// <summary>How many progress answers each FWUP erase, write and verify stage gives.</summary>
         public int ProgressSteps = 2;
+        /// <summary>How long a FLSH upload takes to flash before its FLASH lines, in milliseconds.</summary>
+        public int FlashTime;
 
         /// <summary>The orders received, each as its first two words.</summary>
         public readonly List<string> Received = new List<string>();
@@ -42,7 +44,7 @@ namespace Mp007Device
         /// <summary>The target and file of the last FLSH upload whose checksum matched.</summary>
         public int FlashedTarget { get; private set; }
         public byte[] Flashed { get; private set; }
-        /// <summary>The image of the last FWUP sequence that reached 0006.</summary>
+        /// <summary>Every chunk byte of the last FWUP sequence that reached 0006.</summary>
         public byte[] Updated { get; private set; }
         public bool Spying { get; private set; }
 
@@ -342,8 +344,7 @@ namespace Mp007Device
                     return "0 " + (100 * _stageStep / ProgressSteps).ToString("X2");
                 case "0006":
                     if (_update == null) return "1";
-                    var image = _update.ToArray();
-                    Updated = image.Take((int)Math.Min(image.Length, Math.Max(_updateLength, 0))).ToArray();
+                    Updated = _update.ToArray();
                     _update = null;
                     return "0";
                 default:
@@ -364,6 +365,7 @@ namespace Mp007Device
             var checksum = BitConverter.ToUInt32(ReadExactly(input, 4), 0);
             uint sum = 0;
             foreach (var b in file) sum += b;
+            Thread.Sleep(FlashTime);
 
             if (sum != checksum)
             {

@@ -600,6 +600,9 @@ namespace NORRILIA.Layers.Devices
         public virtual void Disconnect()
         {
             if (ActiveCommunication == null) return;
+            // A download opened in another mode is closed too, which clears _downloading, so
+            // OpenDownload works again after a reconnect.
+            if (_downloading) CloseDownload();
             // BiTunnel keeps the download channel open for the whole connection, so it must be
             // closed before disconnecting.
             if (ActiveCommunication.DownloadMode == EDownloadMode.BiTunnel)
@@ -615,7 +618,7 @@ namespace NORRILIA.Layers.Devices
         public virtual void OpenDownload(ECommunicationType type)
         {
             if (ActiveCommunication == null) return;
-            // _downloading blocks a second open until CloseDownload clears it.
+            // _downloading blocks a second open until CloseDownload or Disconnect clears it.
             if(_downloading) return;
             if (ActiveCommunication.DownloadMode == EDownloadMode.BiTunnel) return;
             _downloading = true;
@@ -696,7 +699,7 @@ namespace NORRILIA.Layers.Devices
             // Chunks are 0x10000 bytes, that is 65536.
             int BUFFER_SIZE = 0x10000;
             ICommunicationResult result = new DeviceCommunicationResult();
-            using (BinaryReader reader = new BinaryReader(new FileStream(file, FileMode.Open)))
+            using (BinaryReader reader = new BinaryReader(new FileStream(file, FileMode.Open, FileAccess.Read)))
             {
                 Byte[] buffer = new Byte[BUFFER_SIZE];
                 int bytesRead = 0;
@@ -722,8 +725,8 @@ namespace NORRILIA.Layers.Devices
 
                     do
                     {
-                        // Send packet of 64K byte max
-                        mOrder = new FWUPOrder("0001", CHexTools.ConvertBytesToHexString(buffer));
+                        // Send packet of 64K byte max; a short last read sends only its bytes
+                        mOrder = new FWUPOrder("0001", CHexTools.ConvertBytesToHexString(buffer.Take(bytesRead).ToArray()));
                         mResponse = mOrder.Send(this, false);
                         if (mResponse.HasError)
                         {
@@ -751,9 +754,9 @@ namespace NORRILIA.Layers.Devices
 
                     retryOrder = 0;
                     int checksum = 0;
-                    // The checksum is the plain byte sum of the whole buffer. At most 65536 × 255
+                    // The checksum is the plain byte sum of the bytes read. At most 65536 × 255
                     // = 16,711,680, which fits in an int.
-                    for (int i = 0; i < buffer.Length; i++)
+                    for (int i = 0; i < bytesRead; i++)
                     {
                         checksum += buffer[i];
                     }
@@ -761,12 +764,13 @@ namespace NORRILIA.Layers.Devices
                     // A rejected checksum resends the chunk and checks again, up to five times.
                     while (SendChecksum(checksum).HasError && retryOrder < 5)
                     {
-                        mOrder = new FWUPOrder("0001", CHexTools.ConvertBytesToHexString(buffer));
+                        mOrder = new FWUPOrder("0001", CHexTools.ConvertBytesToHexString(buffer.Take(bytesRead).ToArray()));
                         mResponse = mOrder.Send(this, false);
                         if (mResponse.HasError)
                         {
                             // Reset software downloader
                             mOrder = new FWUPOrder("0009", "PANGOLIN");
+                            mOrder.Send(this, false);
                         }
                         retryOrder++;
                     }

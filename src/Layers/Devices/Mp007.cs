@@ -92,7 +92,8 @@ namespace NORRILIA.Layers.Devices
             if (CVersionComparer.CompareCouplerDriverVersion("1.2.0", _versionFPGA) >= 0 && !_versionFPGA.Contains("Gold"))
             {
                 // The global command timeout is raised to 10 seconds for the staged sequence and
-                // restored in the finally block, even when a stage fails or throws.
+                // restored in the finally block, even when a stage fails or throws; IsFlashing is
+                // cleared there too.
                 var timeOut = UsbCommandFactory.ComTimeout;
                 UsbCommandFactory.ComTimeout = 10000;
                 try
@@ -150,6 +151,7 @@ namespace NORRILIA.Layers.Devices
                 finally
                 {
                     UsbCommandFactory.ComTimeout = timeOut;
+                    IsFlashing = false;
                 }
             }
             else

@@ -321,8 +321,9 @@ namespace NORRILIA.Factories.Commands.Tcp
                         try
                         {
                             // Polling with a 1 ms sleep, in place of a blocking Read, lets the
-                            // loop recheck _isConnected while no data is arriving.
-                            if (!netStream.DataAvailable)
+                            // loop recheck _isConnected while no data is arriving. A socket the
+                            // device closed polls readable, and its Read returns 0.
+                            if (!netStream.DataAvailable && !tcpClient.Client.Poll(0, SelectMode.SelectRead))
                             {
                                 Thread.Sleep(1);
                                 continue;
@@ -398,8 +399,9 @@ namespace NORRILIA.Factories.Commands.Tcp
 
         /// <summary>
         /// This reads UTF-8 lines from the command tunnel and relays each one until a line contains
-        /// "FLASH PROCESS TERMINATED". IO and dispose errors on a single read are swallowed and the
-        /// loop tries again.
+        /// "FLASH PROCESS TERMINATED". A read that times out is tried again; a link that is lost or
+        /// closed before that line ends the wait, and its error is published and thrown to the
+        /// upload.
         /// </summary>
         private void StartListeningRemoteOrder(TcpClient tcpClient, IPEndPoint endPoint)
         {
@@ -422,13 +424,16 @@ namespace NORRILIA.Factories.Commands.Tcp
                         }
 
                     }
-                    catch (IOException) { }
-                    catch (ObjectDisposedException) { }
+                    catch (IOException) { if (!tcpClient.Connected) throw; }
+                    catch (ObjectDisposedException) { if (!tcpClient.Connected) throw; }
                 }
-                while (!answer.Contains("FLASH PROCESS TERMINATED"));
+                while (answer != null && !answer.Contains("FLASH PROCESS TERMINATED"));
+                if (answer == null) throw new IOException("The device closed the tunnel before FLASH PROCESS TERMINATED.");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                SendCommunicationError(ex);
+                throw;
             }
             finally
             {
@@ -549,7 +554,7 @@ namespace NORRILIA.Factories.Commands.Tcp
                 // opened for upload.
                 var checkSum = GetCheckSum(file).ToArray();
 
-                using (var fileReader = new BinaryReader(new FileStream(file, FileMode.Open)))
+                using (var fileReader = new BinaryReader(new FileStream(file, FileMode.Open, FileAccess.Read)))
                 {
                     // File size
                     var fileSize = BitConverter.GetBytes((int)fileReader.BaseStream.Length);
@@ -611,7 +616,7 @@ namespace NORRILIA.Factories.Commands.Tcp
                 result.State = ECommunicationResult.Success;
 
                 // This runs on the caller's thread and returns only after the terminating line is
-                // read, or after a non-IO exception ends the listener.
+                // read; a lost link throws, and the upload fails.
                 StartListeningRemoteOrder(tcpClient, endPoint);
 
             }

@@ -397,7 +397,7 @@ namespace NORRILIA.Factories.Commands.Usb
                 var checkSum = GetCheckSum(file).ToArray();
                 var sumBytes = 0L;
 
-                using (var stream = new BinaryReader(File.Open(file, FileMode.Open)))
+                using (var stream = new BinaryReader(File.OpenRead(file)))
                 {
                     // The length is cast to int, so files of 2 GB or more would wrap around.
                     // BitConverter gives 4 bytes for an int, so the size checks below always pass.
@@ -451,7 +451,7 @@ namespace NORRILIA.Factories.Commands.Usb
                 SendQuestion(_communicator.Settings.ToString(), "All bytes successfully uploaded", callbackAction);
                 res.State = ECommunicationResult.Success;
                 // Blocks until the instrument reports that flashing has finished, so Send only
-                // returns after the whole flashing output has been relayed.
+                // returns after the whole flashing output has been relayed; a lost link throws.
                 StartListeningRemoteOrder();
             }
             catch (Exception ex)
@@ -493,6 +493,7 @@ namespace NORRILIA.Factories.Commands.Usb
                 byte[] buffer;
                 var size = 0;
                 string remoteData = string.Empty;
+                string responseString = string.Empty;
 
                 do
                 {
@@ -505,11 +506,16 @@ namespace NORRILIA.Factories.Commands.Usb
                         continue;
                     }
 
-                    var responseString = Encoding.ASCII.GetString(buffer, 0, buffer.Count());
+                    responseString = Encoding.ASCII.GetString(buffer, 0, buffer.Count());
                     // Trailing NULs are padding in the fixed-size buffer and are removed before
                     // the lines are split.
                     responseString = remoteData + responseString.TrimEnd('\0');
                     var items = responseString.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                    // A read of line breaks alone, with no fragment before it, holds no line.
+                    if (items.Length == 0)
+                    {
+                        continue;
+                    }
 
                     for (var i = 0; i < items.Length - 1; i++)
                     {
@@ -526,11 +532,15 @@ namespace NORRILIA.Factories.Commands.Usb
                         remoteData = items[items.Length - 1];
                     }
 
-                } while (!Encoding.ASCII.GetString(buffer, 0, buffer.Count()).Contains("FLASH PROCESS TERMINATED"));
+                    // The fragment kept from the read before is part of the text searched, so a
+                    // terminator split across two reads is found.
+                } while (!responseString.Contains("FLASH PROCESS TERMINATED"));
             }
             catch (Exception ex)
             {
+                // The error is published and thrown to the upload, which then fails.
                 SendCommunicationError(ex);
+                throw;
             }
             finally
             {

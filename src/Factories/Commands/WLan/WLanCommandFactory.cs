@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Security;
 using NORRILIA.Commands.Communication;
 using NORRILIA.Commands.Communication.Messages;
 using NORRILIA.Commands.Communication.WLan;
@@ -130,15 +131,15 @@ namespace NORRILIA.Factories.Commands.WLan
                     return commandResult;
                 }
 
-                // The profile template receives the SSID twice, once as text and once hex-encoded,
-                // plus the key.
-                var connectionString = string.Format (ComResources.ConnectionString, requestedSsid, requestedSsid.ConvertStringToHex(), requestedKey);
+                // The profile template receives the SSID twice, once as XML-escaped text and once
+                // hex-encoded, plus the XML-escaped key.
+                var connectionString = string.Format (ComResources.ConnectionString, SecurityElement.Escape(requestedSsid), requestedSsid.ConvertStringToHex(), SecurityElement.Escape(requestedKey));
                 
                 // Overwrites any existing profile of that name for all users before connecting by
                 // profile name.
                 _wlanInterface.SetProfile(Wlan.WlanProfileFlags.AllUser, connectionString, true);
-                // Subscribed again on every connect that gets this far; only Disconnect removes
-                // it, and it removes one subscription per call.
+                // Removed first, so repeated connects keep a single subscription until Disconnect.
+                _wlanInterface.WlanConnectionNotification -= WlanConnectionNotification;
                 _wlanInterface.WlanConnectionNotification += WlanConnectionNotification;
                 _wlanInterface.Connect(Wlan.WlanConnectionMode.Profile, Wlan.Dot11BssType.Any, requestedSsid);
 
