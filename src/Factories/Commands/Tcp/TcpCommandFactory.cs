@@ -213,7 +213,7 @@ namespace NORRILIA.Factories.Commands.Tcp
         {
             // This uses the same 1–2 range rule as TunnelOpen.
             if (tunnelNumber > 0 && tunnelNumber < 3)
-                return TunneDisconnect(tunnelNumber);
+                return TunnelDisconnect(tunnelNumber);
 
             var ex = new COMException("Unable to close Tunnel Number : " + tunnelNumber);
             SendCommunicationError(ex);
@@ -301,7 +301,7 @@ namespace NORRILIA.Factories.Commands.Tcp
                 SendCommunicationError(ex);
                 // On any connect failure, whatever client was created is closed. If it never
                 // connected, this returns Unexecuted and has no effect.
-                TunneDisconnect(tunnelNumber);
+                TunnelDisconnect(tunnelNumber);
             }
             return result;
         }
@@ -478,7 +478,7 @@ namespace NORRILIA.Factories.Commands.Tcp
             return result;
         }
 
-        private TcpCommandResult TunneDisconnect(int tunnelNumber)
+        private TcpCommandResult TunnelDisconnect(int tunnelNumber)
         {
             var result = new TcpCommandResult { State = ECommunicationResult.Unexecuted };
             try

@@ -63,7 +63,7 @@ namespace NORRILIA.Factories.Commands.Usb
                 Instance._askStopSpy = value;
                 if (value)
                 {
-                    Instance._stopSpypDateTime = DateTime.Now;
+                    Instance._stopSpyDateTime = DateTime.Now;
                 }
                 Instance._sendEndOfFile = false;
             }
@@ -164,7 +164,7 @@ namespace NORRILIA.Factories.Commands.Usb
         private bool _sendEndOfFile;
         private static bool _isConnected;
         private bool _askStopSpy;
-        private DateTime _stopSpypDateTime;
+        private DateTime _stopSpyDateTime;
         #endregion
 
         #region Private Methods
@@ -589,7 +589,7 @@ namespace NORRILIA.Factories.Commands.Usb
 
                         if (_askStopSpy)
                         {
-                            var elapsed = DateTime.Now.Subtract(_stopSpypDateTime);
+                            var elapsed = DateTime.Now.Subtract(_stopSpyDateTime);
 
                             // Once the stop timeout has passed, the user is told once, the current
                             // buffer is sent followed by a single 0xC0 terminator, and every later

@@ -10,7 +10,7 @@ namespace NORRILIA.Layers.Devices.Simulator
     /// </summary>
     public class Mp007Emulator : Mp007
     {
-        private const string DeviceNamme = "MP007Simulator";
+        private const string DeviceName = "MP007Simulator";
 
         public override EmpDevice DeviceType
         {
@@ -19,7 +19,7 @@ namespace NORRILIA.Layers.Devices.Simulator
 
         public override string Name
         {
-            get { return DeviceNamme; }
+            get { return DeviceName; }
         }
 
         /// <summary>
