@@ -33,30 +33,30 @@ namespace NORRILIA.Tools
 		        {
 		            if (version1Splitted.Length == 1 && version2Splitted.Length > 1)
 		            {
-		                if (version2Splitted[1] == "B") // Bigfix.
+		                if (version2Splitted[1] == "B") // Bugfix.
 		                { equals = -1; } // Version1 is greater than version2.
 		                else
 		                { equals = 1; } // Version2 greater than version1.
 		            }
 		            else if (version1Splitted.Length > 1 && version2Splitted.Length == 1)
 		            {
-		                if (version1Splitted[1] == "B") // Bigfix.
+		                if (version1Splitted[1] == "B") // Bugfix.
 		                { equals = 1; } // Version2 greater than version1.
 		                else
 		                { equals = -1; } // Version1 is greater than version2.
 		            }
 		            else if (version1Splitted.Length > 1 && version2Splitted.Length > 1)
 		            {
-						// Both Bigfix version node. We can compare versions as float value.
-						float version1BigfixValue = float.Parse(version1Splitted[2].Replace(".", System.Windows.Forms.Application.CurrentCulture.NumberFormat.NumberDecimalSeparator), NumberStyles.Float | NumberStyles.AllowThousands | NumberStyles.AllowTrailingSign);
+						// Both Bugfix version node. We can compare versions as float value.
+						float version1BugfixValue = float.Parse(version1Splitted[2].Replace(".", System.Windows.Forms.Application.CurrentCulture.NumberFormat.NumberDecimalSeparator), NumberStyles.Float | NumberStyles.AllowThousands | NumberStyles.AllowTrailingSign);
 						// Dots are swapped for the culture's decimal separator so parsing works
 						// under cultures that use a comma; a non-numeric suffix throws.
-						float version2BigfixValue = float.Parse(version2Splitted[2].Replace(".", System.Windows.Forms.Application.CurrentCulture.NumberFormat.NumberDecimalSeparator), NumberStyles.Float | NumberStyles.AllowThousands | NumberStyles.AllowTrailingSign);
+						float version2BugfixValue = float.Parse(version2Splitted[2].Replace(".", System.Windows.Forms.Application.CurrentCulture.NumberFormat.NumberDecimalSeparator), NumberStyles.Float | NumberStyles.AllowThousands | NumberStyles.AllowTrailingSign);
 						if (version1Splitted[1] == "B" && version2Splitted[1] == "B")
 						{
-							if (version1BigfixValue > version2BigfixValue) // Version1 is greater than version2.
+							if (version1BugfixValue > version2BugfixValue) // Version1 is greater than version2.
 							{ equals = -1; }
-							else if (version1BigfixValue < version2BigfixValue) // Version2 is greater than version1.
+							else if (version1BugfixValue < version2BugfixValue) // Version2 is greater than version1.
 							{ equals = 1; }
 						}
 						else if (version1Splitted[1] == "B")
@@ -69,9 +69,9 @@ namespace NORRILIA.Tools
 						}
 						else
 						{
-							if (version1BigfixValue > version2BigfixValue) // Version1 is greater than version2.
+							if (version1BugfixValue > version2BugfixValue) // Version1 is greater than version2.
 							{ equals = -1; }
-							else if (version1BigfixValue < version2BigfixValue) // Version2 is greater than version1.
+							else if (version1BugfixValue < version2BugfixValue) // Version2 is greater than version1.
 							{ equals = 1; }
 						}
 					}

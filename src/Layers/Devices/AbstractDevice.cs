@@ -269,8 +269,8 @@ namespace NORRILIA.Layers.Devices
             // hyphen, then hours, minutes and seconds.
             if (CVersionComparer.CompareCouplerDriverVersion("1.2.0", res.Version1) >= 0 && !res.Version1.Contains("Gold"))
             {
-                STWCOrder orderGSTW = new STWCOrder(DateTime.Now.ToString("ddMMyy-HHmmss"));
-                orderGSTW.Send(this, false);
+                STWCOrder orderSTWC = new STWCOrder(DateTime.Now.ToString("ddMMyy-HHmmss"));
+                orderSTWC.Send(this, false);
             }
             return result;
         }

@@ -94,7 +94,7 @@ namespace NORRILIA.Layers.Devices
                 // The global command timeout is raised to 10 seconds for the staged sequence and
                 // restored in the finally block, even when a stage fails or throws; IsFlashing is
                 // cleared there too.
-                var timeOut = UsbCommandFactory.ComTimeout;
+                var previousTimeout = UsbCommandFactory.ComTimeout;
                 UsbCommandFactory.ComTimeout = 10000;
                 try
                 {
@@ -102,12 +102,12 @@ namespace NORRILIA.Layers.Devices
 
                     // Order of stages matters: start, upload, erase, write, verify, then end. Each
                     // stage runs only if the one before it succeeded.
-                    var orderGsta = new FWUPOrder("0000");
-                    var resultGsta = orderGsta.Send(this);
-                    if (resultGsta.HasError)
+                    var orderStart = new FWUPOrder("0000");
+                    var resultStart = orderStart.Send(this);
+                    if (resultStart.HasError)
                     {
                         IsFlashing = false;
-                        return resultGsta.CommandResult;
+                        return resultStart.CommandResult;
                     }
 
                     result = UploadSpy(file);
@@ -150,7 +150,7 @@ namespace NORRILIA.Layers.Devices
                 }
                 finally
                 {
-                    UsbCommandFactory.ComTimeout = timeOut;
+                    UsbCommandFactory.ComTimeout = previousTimeout;
                     IsFlashing = false;
                 }
             }
@@ -182,18 +182,18 @@ namespace NORRILIA.Layers.Devices
             var updating = false;
             do
             {
-                var orderEre0 = new FWUPOrder("0003");
-                var resultEre0 = orderEre0.Send(this);
-                if (resultEre0.HasError)
+                var order = new FWUPOrder("0003");
+                var result = order.Send(this);
+                if (result.HasError)
                 {
                     IsFlashing = false;
-                    return resultEre0.CommandResult;
+                    return result.CommandResult;
                 }
 
-                if (!string.IsNullOrEmpty(resultEre0.DataRead))
+                if (!string.IsNullOrEmpty(result.DataRead))
                 {
                     // Create progressValue %        
-                    _updatePercent = CHexTools.HexToInt(resultEre0.DataRead);
+                    _updatePercent = CHexTools.HexToInt(result.DataRead);
 
                     // Negative values are not published and are not followed by a sleep, so the
                     // next poll is sent at once.
@@ -226,18 +226,18 @@ namespace NORRILIA.Layers.Devices
             var updating = false;
             do
             {
-                var orderEre0 = new FWUPOrder("0004");
-                var resultEre0 = orderEre0.Send(this);
-                if (resultEre0.HasError)
+                var order = new FWUPOrder("0004");
+                var result = order.Send(this);
+                if (result.HasError)
                 {
                     IsFlashing = false;
-                    return resultEre0.CommandResult;
+                    return result.CommandResult;
                 }
 
-                if (!string.IsNullOrEmpty(resultEre0.DataRead))
+                if (!string.IsNullOrEmpty(result.DataRead))
                 {
                     // Create progressValue %        
-                    _updatePercent = CHexTools.HexToInt(resultEre0.DataRead);
+                    _updatePercent = CHexTools.HexToInt(result.DataRead);
 
                     if (_updatePercent >= 0)
                     {
@@ -268,18 +268,18 @@ namespace NORRILIA.Layers.Devices
             var updating = false;
             do
             {
-                var orderEre0 = new FWUPOrder("0005");
-                var resultEre0 = orderEre0.Send(this);
-                if (resultEre0.HasError)
+                var order = new FWUPOrder("0005");
+                var result = order.Send(this);
+                if (result.HasError)
                 {
                     IsFlashing = false;
-                    return resultEre0.CommandResult;
+                    return result.CommandResult;
                 }
 
-                if (!string.IsNullOrEmpty(resultEre0.DataRead))
+                if (!string.IsNullOrEmpty(result.DataRead))
                 {
                     // Create progressValue %        
-                    _updatePercent = CHexTools.HexToInt(resultEre0.DataRead);
+                    _updatePercent = CHexTools.HexToInt(result.DataRead);
 
                     if (_updatePercent >= 0)
                     {
