@@ -785,11 +785,11 @@ namespace NORRILIA.Layers.Devices
                     totalBytesRead += bytesRead;
                     // Progress is the share of the file sent, scaled to the upload's 70 percent.
                     // For example, half the file gives 50, which shows as 35.
-                    _updatePercent = (int)((((double)totalBytesRead / (double)reader.BaseStream.Length)) * 100);
+                    _updatePercent = (int)((double)totalBytesRead / reader.BaseStream.Length * MAXIMUM_PERCENT);
                     MpEventAggregator.Publish(new FirmwareProgressMessage
                     {
                         ResultArgs = new[] { UPLOAD_STEP_LABEL },
-                        ProgressValue = ((_updatePercent * UPLOAD_STEP_PERCENT) / 100)
+                        ProgressValue = (_updatePercent * UPLOAD_STEP_PERCENT) / MAXIMUM_PERCENT
                     });
                 }
             }

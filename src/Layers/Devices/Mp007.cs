@@ -202,7 +202,7 @@ namespace NORRILIA.Layers.Devices
                         MpEventAggregator.Publish(new FirmwareProgressMessage()
                         {
                             ResultArgs = new string[] { ERASE_STEP_LABEL },
-                            ProgressValue = (_updatePercent * 10) / 100 + 70
+                            ProgressValue = (_updatePercent * ERASE_STEP_PERCENT) / MAXIMUM_PERCENT + UPLOAD_STEP_PERCENT
                         });
 
                         Thread.Sleep(PollingTime);
@@ -244,7 +244,7 @@ namespace NORRILIA.Layers.Devices
                         MpEventAggregator.Publish(new FirmwareProgressMessage()
                         {
                             ResultArgs = new string[] { WRITE_STEP_LABEL },
-                            ProgressValue = (_updatePercent * 10) / 100 + 70 + 10
+                            ProgressValue = (_updatePercent * WRITE_STEP_PERCENT) / MAXIMUM_PERCENT + UPLOAD_STEP_PERCENT + ERASE_STEP_PERCENT
                         });
 
                         Thread.Sleep(PollingTime);
@@ -286,7 +286,7 @@ namespace NORRILIA.Layers.Devices
                         MpEventAggregator.Publish(new FirmwareProgressMessage()
                         {
                             ResultArgs = new string[] { CHECK_STEP_LABEL },
-                            ProgressValue = (_updatePercent * 10) / 100 + 70 + 10 + 10
+                            ProgressValue = (_updatePercent * VERIFY_STEP_PERCENT) / MAXIMUM_PERCENT + UPLOAD_STEP_PERCENT + ERASE_STEP_PERCENT + WRITE_STEP_PERCENT
                         });
 
                         Thread.Sleep(PollingTime);

@@ -345,13 +345,13 @@ namespace NORRILIA.Factories.Commands.Tcp
                         }
                         // Debug mode is a bit mask: bit 0 logs hex and bit 1 logs bit strings, so
                         // mode 3 writes both. Nothing is logged when no debug path is set.
-                        if (((int)MPManagerLiteIniFile.Instance.Mp007DebugMode & 1) == 1)
+                        if ((MPManagerLiteIniFile.Instance.Mp007DebugMode & EMp007DebugMode.BytesRead) == EMp007DebugMode.BytesRead)
                         {
                             if (!string.IsNullOrWhiteSpace(MPManagerLiteIniFile.Instance.MpsdkDebugPath))
                                 CFileTools.TraceLog(data.ConvertBytesToHexString() + "\r\n",
                                     MPManagerLiteIniFile.Instance.MpsdkDebugPath);
                         }
-                        if (((int)MPManagerLiteIniFile.Instance.Mp007DebugMode & 2) == 2)
+                        if ((MPManagerLiteIniFile.Instance.Mp007DebugMode & EMp007DebugMode.BinaryData) == EMp007DebugMode.BinaryData)
                         {
                             if (!string.IsNullOrWhiteSpace(MPManagerLiteIniFile.Instance.MpsdkDebugPath))
                                 CFileTools.TraceLog(data.ConvertBytesToBitString() + "\r\n",
