@@ -15,7 +15,7 @@ namespace NORRILIA.Tools
             // gives "A".
             for (var y = 0; y <= i - 2; y += 2)
             {
-                ascii.Append(Convert.ToString(Convert.ToChar(int.Parse(hexString.Substring(y, 2), NumberStyles.HexNumber))));
+                ascii.Append(Convert.ToChar(int.Parse(hexString.Substring(y, 2), NumberStyles.HexNumber)));
             }
 
             return ascii.ToString();

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Text;
 using NORRILIA.Enums.Communication.WLan;
 using NativeWifi;
@@ -16,8 +15,7 @@ namespace NORRILIA.Tools
             string hex = "";
             foreach (char c in asciiString)
             {
-                int tmp = c;
-                hex += string.Format("{0:x2}", (uint)System.Convert.ToUInt32(tmp.ToString(CultureInfo.InvariantCulture)));
+                hex += string.Format("{0:x2}", (int)c);
             }
             return hex;
         }

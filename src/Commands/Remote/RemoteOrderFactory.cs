@@ -12,8 +12,7 @@ namespace NORRILIA.Commands.Remote
         {
             // Always a plain RemoteResult, so order-specific fields are never filled for parsed
             // messages.
-            AbstractRemoteResult obj = new RemoteResult(remoteOrder);          
-            return obj;
+            return new RemoteResult(remoteOrder);
         }
     }
 }

@@ -161,7 +161,7 @@ namespace NORRILIA.Layers.Devices
                 };
             }
 
-            return (result != null) ? (ICommunicationResult)result : null;
+            return result;
         }
 
         /// <summary>
@@ -194,7 +194,7 @@ namespace NORRILIA.Layers.Devices
 
         #region Interfaces
 
-        public virtual System.Collections.Generic.IEnumerable<ICommunication> ComInterfaces { get; set; }
+        public virtual IEnumerable<ICommunication> ComInterfaces { get; set; }
 
         public virtual IEnumerable<IPhysicalInterface> PhysicalInterfaces { get; set; }
 
@@ -218,7 +218,7 @@ namespace NORRILIA.Layers.Devices
 
         #endregion
 
-        public virtual NORRILIA.Interfaces.Communication.ICommunicationResult Connect(AbstractConnectionEventArgs args)
+        public virtual ICommunicationResult Connect(AbstractConnectionEventArgs args)
         {
             // Check if already connected
             if (ActiveCommunication != null && ActiveCommunication.State == ECommunicationState.Connected)
@@ -847,7 +847,7 @@ namespace NORRILIA.Layers.Devices
                 };
             }
 
-            return (result != null) ? (ICommunicationResult)result : null;
+            return result;
         }
 
         internal void CallbackAction(ICommunicationResult communicationResult)

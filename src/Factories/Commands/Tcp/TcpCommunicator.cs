@@ -144,10 +144,9 @@ namespace NORRILIA.Factories.Commands.Tcp
                 {
                     lock (_lock)
                     {
-                        var client = tcpClient;
-                        client.SendTimeout = DefaultTimeout;
+                        tcpClient.SendTimeout = DefaultTimeout;
 
-                        CTraceCom.WriteLine(client.Client.Handle + " - PC: raw data");
+                        CTraceCom.WriteLine(tcpClient.Client.Handle + " - PC: raw data");
 
                         // Because of a bug in the Api BTAPIsrv.exe with ucc data (16 bit for one ucc)
                         // we have to split the ucc to at maximum 1024 bytes for one call 
@@ -159,14 +158,14 @@ namespace NORRILIA.Factories.Commands.Tcp
                             {
                                 var dataPart = new byte[1024];
                                 Buffer.BlockCopy(data, pos, dataPart, 0, 1024);
-                                client.Client.Send(dataPart);
+                                tcpClient.Client.Send(dataPart);
                                 pos += 1024;
                             }
                             else
                             {
                                 var dataPart = new byte[data.Length - pos];
                                 Buffer.BlockCopy(data, pos, dataPart, 0, data.Length - pos);
-                                client.Client.Send(dataPart);
+                                tcpClient.Client.Send(dataPart);
                                 pos += data.Length - pos;
                             }
                         }
@@ -190,9 +189,7 @@ namespace NORRILIA.Factories.Commands.Tcp
             if (string.IsNullOrWhiteSpace(message))
                 return message;
 
-            var returndString = message.Replace("\r", "").Replace("\n", "");
-            returndString += "\r";
-            return returndString;
+            return message.Replace("\r", "").Replace("\n", "") + "\r";
         }
     }
 
