@@ -20,7 +20,6 @@ namespace NORRILIA.Factories
 		/// </summary>
 		private static readonly Lazy<CommunicationCommandFactory> Lazy = new Lazy<CommunicationCommandFactory>();
 
-		// ReSharper disable once ConvertTypeCheckPatternToNullCheck
 		private static CommunicationCommandFactory Instance
 		{
 			get { return Lazy.Value; }

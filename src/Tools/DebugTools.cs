@@ -15,7 +15,6 @@ namespace NORRILIA.Tools
         private readonly StreamWriter _sw;
         private static readonly object _lock = new object();
 
-        // ReSharper disable once ConvertTypeCheckPatternToNullCheck
         private static DebugTools Instance
         {
             get { return Lazy.Value; }

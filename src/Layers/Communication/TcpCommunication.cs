@@ -15,10 +15,9 @@ namespace NORRILIA.Layers.Communication
     internal class TcpCommunication : AbstractCommunication
     {
         /// <summary>
-        /// "new" hides the base constant; Id returns this value, so subclasses hide it again to
-        /// report their own.
+        /// Id returns this value; subclasses override Id to report their own.
         /// </summary>
-        private new const string Identifier = "TcpCommunicationId";
+        private const string Identifier = "TcpCommunicationId";
 		protected EmpDevice Device = EmpDevice.VirtualDevice;
 
 		public TcpCommunication(EmpDevice device)
@@ -95,15 +94,13 @@ namespace NORRILIA.Layers.Communication
 		public override ICommunicationResult OpenDownload()
         {
             var download = TcpCommandFactory.OpenDownloadTunnel();
-            var result = download.Execute();
-            return (result);
+            return download.Execute();
 	    }
 
 		public override ICommunicationResult CloseDownload()
 		{
             var download = TcpCommandFactory.CloseDownloadTunnel();
-            var result = download.Execute();
-            return (result);
+            return download.Execute();
 		}
 
         public override ICommunicationResult Disconnect()

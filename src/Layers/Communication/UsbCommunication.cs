@@ -58,8 +58,8 @@ namespace NORRILIA.Layers.Communication
 
         public override ICommunicationResult OpenDownload()
         {
-            var commandResult = UsbCommandFactory.OpenDownloadTunnel();
-            return commandResult.Execute();
+            var command = UsbCommandFactory.OpenDownloadTunnel();
+            return command.Execute();
         }
 
         public override ICommunicationResult CloseDownload()
@@ -96,10 +96,8 @@ namespace NORRILIA.Layers.Communication
         /// </summary>
         public override ICommunicationResult Disconnect()
         {
-            ICommunicationResult commandResult = null;
-
             var command = UsbCommandFactory.Close(_communicator);
-            commandResult = command.Execute();
+            var commandResult = command.Execute();
 
             State = ECommunicationState.Disconnected;
 

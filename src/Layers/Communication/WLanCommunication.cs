@@ -50,7 +50,7 @@ namespace NORRILIA.Layers.Communication
         {
             // Calls only the TCP disconnect, so State and the Wi-Fi association are left as they
             // are.
-            var result = base.Disconnect();
+            base.Disconnect();
         }
 
         public override string InterfaceDescription
@@ -114,13 +114,11 @@ namespace NORRILIA.Layers.Communication
 
         public override ICommunicationResult Disconnect()
         {
-            ICommunicationResult result = null;
-
             // TCP is closed before the Wi-Fi association is dropped; the TCP result is discarded.
             base.Disconnect();
 
             var command = WLanCommandFactory.Close();
-            result = command.Execute();
+            var result = command.Execute();
 
             State = ECommunicationState.Disconnected;
 
@@ -133,12 +131,8 @@ namespace NORRILIA.Layers.Communication
         /// </summary>
         public override ICommunicationResult Scan()
         {
-            ICommunicationResult result = null;
-            
             var command = WLanCommandFactory.Scan();
-            result = command.Execute();
-            
-            return result;
+            return command.Execute();
         }
     }
 }

@@ -19,7 +19,7 @@ namespace NORRILIA.Layers.Communication
 	internal class WLanCommunicationEmulator : TcpCommunication
 	{
 		#region fields
-		private new const string Identifier = "WLanCommunicationId";
+		private const string Identifier = "WLanCommunicationId";
 		private IDisposable _stateMessageSubscriber;
 		#endregion fields
 
@@ -121,13 +121,8 @@ namespace NORRILIA.Layers.Communication
 
         public override ICommunicationResult Scan()
 		{
-            ICommunicationResult communicationResult = null;
-
 			AbstractCommunicationCommand command = WLanCommandFactory.EmulateScan();
-
-            communicationResult = command.Execute();
- 
-		    return communicationResult;
+		    return command.Execute();
 		}
 		#endregion public methods
 	}

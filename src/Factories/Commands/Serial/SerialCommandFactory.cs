@@ -30,12 +30,9 @@ namespace NORRILIA.Factories.Commands.Serial
 		{
 			// The lambda delays the work: the port is opened only when the command's Send is
 			// invoked, not when the command is built.
-			var command = new SerialCommand	{
+			return new SerialCommand	{
 				Send = () => Instance.Open(portNumber)
 			};
-		
-
-			return command;
 		}
 
 		/// <summary>
@@ -48,24 +45,18 @@ namespace NORRILIA.Factories.Commands.Serial
 		public static SerialCommand Upload(string file, int target, Action<ICommunicationResult> callbackAction)
 		{
 			// Uploads always go through port 1 (COM1), whatever the target.
-			var command = new SerialCommand	{
+			return new SerialCommand	{
 				Send = () => Instance.UploadBytes(file, target, 1)
 			};
-		
-
-			return command;
 		}
 
 
 		public static SerialCommand GetCommand(string str, Action<ICommunicationResult> callbackAction)
 		{
 			// Text lines always go out on port 1 (COM1).
-			var command = new SerialCommand	{
+			return new SerialCommand	{
 				Send = () => Instance.Send(str, 1)
 			};
-		
-
-			return command;
 		}
 
 		/// <summary>
@@ -87,12 +78,9 @@ namespace NORRILIA.Factories.Commands.Serial
 		/// <returns>Return command</returns>
 		public static SerialCommand ClosePort(int portNumber)
 		{
-			var command = new SerialCommand	{
+			return new SerialCommand	{
 				Send = () => Instance.DisconnectPort(portNumber)
 			};
-		
-
-			return command;
 		}
 
 		/// <summary>
