@@ -17,7 +17,7 @@ namespace NORRILIA.Commands.Remote
         {
             get 
             { 
-                return string.Format("{0}", Order.Command());
+                return Order.Command();
             }
         }
 

@@ -40,7 +40,7 @@ namespace NORRILIA.Commands.Remote
                 // forms.
                 if(!string.IsNullOrEmpty(_data))
                 {
-                    value += " " + _data;
+                    value += Separator + _data;
                 }
 
                 return value;
