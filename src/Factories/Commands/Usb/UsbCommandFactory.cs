@@ -501,12 +501,12 @@ namespace NORRILIA.Factories.Commands.Usb
                     // loop polls again.
                     buffer = _communicator.GetDataRemote(128, ref size);
 
-                    if (size == 0 || buffer.Count() == 0)
+                    if (size == 0 || buffer.Length == 0)
                     {
                         continue;
                     }
 
-                    responseString = Encoding.ASCII.GetString(buffer, 0, buffer.Count());
+                    responseString = Encoding.ASCII.GetString(buffer, 0, buffer.Length);
                     // Trailing NULs are padding in the fixed-size buffer and are removed before
                     // the lines are split.
                     responseString = remoteData + responseString.TrimEnd('\0');
