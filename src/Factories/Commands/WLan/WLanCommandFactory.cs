@@ -181,10 +181,10 @@ namespace NORRILIA.Factories.Commands.WLan
                 _wlanInterface = _wlanInterface ?? _client.Interfaces.First();
                 _wlanInterface.Scan();
 
-                var bssidResult = _wlanInterface.GetAvailableNetworkList(Wlan.WlanGetAvailableNetworkFlags.IncludeAllAdhocProfiles);
+                var availableNetworks = _wlanInterface.GetAvailableNetworkList(Wlan.WlanGetAvailableNetworkFlags.IncludeAllAdhocProfiles);
                 // Keeps only networks without a saved profile, so already-known networks are left
                 // out of the published list.
-                var scannedNetworks = bssidResult.Where(network => string.IsNullOrWhiteSpace(network.profileName)).Select(network => new WlanNetwork { SSID = network.GetSSID(), SignalQuality = network.wlanSignalQuality, Security = network.dot11DefaultCipherAlgorithm.ToString() });
+                var scannedNetworks = availableNetworks.Where(network => string.IsNullOrWhiteSpace(network.profileName)).Select(network => new WlanNetwork { SSID = network.GetSSID(), SignalQuality = network.wlanSignalQuality, Security = network.dot11DefaultCipherAlgorithm.ToString() });
 
                 // Sender is the last requested SSID, which is null if nothing was connected yet.
                 SendNetworksScanned(_currentSsid, "Networkscan", scannedNetworks);
